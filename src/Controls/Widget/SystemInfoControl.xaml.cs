@@ -1,0 +1,55 @@
+using FPet.WinSys;
+using System;
+using System.CodeDom.Compiler;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Markup;
+
+namespace FPet.Controls.Widget
+{
+    /// <summary>
+    /// SystemInfoControl.xaml 的交互逻辑
+    /// </summary>
+    public partial class SystemInfoControl : UserControl
+    {
+        public SystemInfoControl()
+        {
+            InitializeComponent();
+
+            RefreshSysStatus();
+        }
+
+        private void RefreshSysStatus()
+        {
+            Task task = new Task(new Action(() =>
+            {
+                SystemInfo systeminfo = new SystemInfo();
+                double totalMemory = 0;
+                double avaMemory = 0;
+                double perMemory = 0;
+
+                while (true)
+                {
+                    this.Dispatcher.Invoke(new Action(() =>
+                    {
+                        this.lblCPU.Text = Math.Round((double)systeminfo.CpuLoad, 1, MidpointRounding.AwayFromZero).ToString() + "%";
+
+                        //无论是物理、虚拟、总内存总根据 “1024” 进行换算  第一步：算总量
+                        totalMemory = systeminfo.PhysicalMemory / 1024d / 1024d / 1024d;
+                        //第二部：空闲
+                        avaMemory = systeminfo.MemoryAvailable / 1024d / 1024d / 1024d;
+                        //第三步：百分比（总量-空闲）/总量*100
+                        perMemory = Math.Round((totalMemory - avaMemory) / totalMemory * 100, 0, MidpointRounding.AwayFromZero);
+
+                        this.lblMemory.Text = $"{Math.Round(totalMemory - avaMemory, 1, MidpointRounding.AwayFromZero)}/{Math.Round(totalMemory, 1, MidpointRounding.AwayFromZero)} GB {perMemory}%";
+                    }));
+
+                    System.Threading.Thread.Sleep(1000);
+                }
+            }));
+            task.Start();
+        }
+    }
+}
