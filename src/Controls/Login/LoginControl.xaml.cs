@@ -174,7 +174,7 @@ namespace FPet.Controls.Login
                     {
                         this.Dispatcher.Invoke(() =>
                         {
-                            this.txtPro.Text = "文件文件下载完成……";
+                            this.txtPro.Text = "文件下载完成……";
                             this.proUpdate.Value = 100;
                         });
 
