@@ -15,9 +15,7 @@ namespace FPetServer
 
     public class Order
     {
-        public string eid { get; set; } = string.Empty;
         public string ename { get; set; } = string.Empty;
-        public string uid { get; set; } = string.Empty;
         public string name { get; set; } = string.Empty;
         public string remark { get; set; } = string.Empty;
     }

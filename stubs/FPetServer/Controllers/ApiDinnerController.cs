@@ -51,7 +51,7 @@ namespace FPetServer.Controllers
                 return;
             }
             lock (Store.Orders)
-                Store.Orders.Add(new Order { eid = data["eid"].StringValue!, ename = enterprise.Name, uid = data["uid"].StringValue ?? "", name = data["name"].StringValue!, remark = data["remark"].StringValue ?? "" });
+                Store.Orders.Add(new Order { ename = enterprise.Name, name = data["name"].StringValue!, remark = data["remark"].StringValue ?? "" });
         }
     }
 }
