@@ -90,6 +90,8 @@ namespace FPet.Controls
             // The shadow colour is copied from the default active background once. Assigning
             // ActiveBackground later leaves the shadow colour unchanged.
             _effect.Color = _activeBackground.Color;
+            // Built once here too, so a button drawn before Text or Foreground is set has text.
+            InitFormattedText();
         }
 
         private void InitFormattedText()

@@ -36,8 +36,7 @@ namespace FPet.Controls.Widget
             "零","一","二","三","四","五","六","七","八","九","十"
         };
         /// <summary>
-        /// Transforms are reused by angle, and each one pivots on the centre that was current when
-        /// it was first created.
+        /// Transforms are reused by angle, and each draw moves their pivot to the current centre.
         /// </summary>
         private Dictionary<double, RotateTransform> transforms = new Dictionary<double, RotateTransform>();
         /// <summary>
@@ -52,6 +51,7 @@ namespace FPet.Controls.Widget
         private double deltaAngle;
         private double angle;
         private double centerX, centerY;
+        private CancellationTokenSource _cts = new CancellationTokenSource();
 
         private double fontSize = 10;
         private double distance = 35;
@@ -68,8 +68,8 @@ namespace FPet.Controls.Widget
                 }
                 DateTime now = DateTime.Now;
                 // The last day of this month is the first of the month, plus one month, minus one
-                // second. For February 2024 this gives 29. The day ring is sized once here, at
-                // construction.
+                // second. For February 2024 this gives 29. Draw resizes the day ring when the month
+                // has another number of days.
                 now = DateTime.Parse(now.ToString("yyyy-MM-01"));
                 now = now.AddMonths(1);
                 now = now.AddSeconds(-1);
@@ -88,8 +88,12 @@ namespace FPet.Controls.Widget
                     mins[i] = ParseChineseNumber(i) + "分";
                     secs[i] = ParseChineseNumber(i) + "秒";
                 }
-                Task task = new Task(DrawClock);
+                CancellationToken token = _cts.Token;
+                Task task = new Task(() => DrawClock(token));
                 task.Start();
+                // Unloading stops the drawing loop, and loading again starts a new one.
+                this.Unloaded += (s, e) => _cts.Cancel();
+                this.Loaded += (s, e) => { if (_cts.IsCancellationRequested) { _cts = new CancellationTokenSource(); CancellationToken t = _cts.Token; Task.Run(() => DrawClock(t)); } };
             }
             catch (Exception)
             {
@@ -135,9 +139,9 @@ namespace FPet.Controls.Widget
         /// Runs on a background task and redraws only when the wall-clock second differs from the
         /// last drawn second, checking every 10 ms.
         /// </summary>
-        private void DrawClock()
+        private void DrawClock(CancellationToken token)
         {
-            while (true)
+            while (!token.IsCancellationRequested)
             {
                 if (ActualWidth != 0)
                 {
@@ -159,6 +163,15 @@ namespace FPet.Controls.Widget
             try
             {
                 drawTime = DateTime.Now;
+                if (days.Length != DateTime.DaysInMonth(drawTime.Year, drawTime.Month))
+                {
+                    string[] monthDays = new string[DateTime.DaysInMonth(drawTime.Year, drawTime.Month)];
+                    for (int i = 0; i < monthDays.Length; i++)
+                    {
+                        monthDays[i] = ParseChineseNumber(i + 1) + "日";
+                    }
+                    days = monthDays;
+                }
             clientRect.Width = ActualWidth;
             clientRect.Height = ActualHeight;
             centerX = clientRect.Width / 2;
@@ -235,10 +248,10 @@ namespace FPet.Controls.Widget
                 else
                 {
                     rotateTransform = new RotateTransform(angle);
-                    rotateTransform.CenterX = centerX;
-                    rotateTransform.CenterY = centerY;
                     transforms.Add(angle, rotateTransform);
                 }
+                rotateTransform.CenterX = centerX;
+                rotateTransform.CenterY = centerY;
                 if (formattedText.ContainsKey(text))
                 {
                     if (index1 == index2)

@@ -20,7 +20,7 @@ namespace FPet.Controls.Widget
     {
         /// <summary>
         /// An image is chosen only for category "0", and the user's sex selects which one. Other
-        /// categories leave the file name empty.
+        /// categories leave the file name empty and set no image.
         /// </summary>
         public PetControl()
         {
@@ -39,7 +39,10 @@ namespace FPet.Controls.Widget
                 }
             }
 
-            imgPet.Source = new BitmapImage(new Uri(AppDomain.CurrentDomain.BaseDirectory + "imgs/pet/" + gifName));
+            if (gifName != string.Empty)
+            {
+                imgPet.Source = new BitmapImage(new Uri(AppDomain.CurrentDomain.BaseDirectory + "imgs/pet/" + gifName));
+            }
 
             ShowPetProperties(ProjUtils.Pet);
         }

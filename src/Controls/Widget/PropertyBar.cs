@@ -5,8 +5,8 @@ namespace FPet.Controls.Widget
 {
     public class PropertyBar : FrameworkElement
     {
-        public double Value { get; set; } = 50;
-        public double MaxValue { get; set; } = 100;
+        public double Value { get; set { field = value; InvalidateVisual(); } } = 50;
+        public double MaxValue { get; set { field = value; InvalidateVisual(); } } = 100;
         public Pen BorderPen { get; set; } = new Pen(new SolidColorBrush(Color.FromArgb(0xff, 0x1e, 0x1e, 0x1e)), 1);
         public Brush ActiveBrush { get; set; } = Brushes.Orange;
         public Pen ActivePen { get; set; } = new Pen(Brushes.Transparent, 0);

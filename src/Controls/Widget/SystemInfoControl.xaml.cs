@@ -1,6 +1,7 @@
 using FPet.WinSys;
 using System;
 using System.CodeDom.Compiler;
+using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -14,15 +15,21 @@ namespace FPet.Controls.Widget
     /// </summary>
     public partial class SystemInfoControl : UserControl
     {
+        private CancellationTokenSource _cts = new CancellationTokenSource();
+
         public SystemInfoControl()
         {
             InitializeComponent();
 
+            // 卸载时停止刷新，再次加载时重新开始
+            this.Unloaded += (s, e) => _cts.Cancel();
+            this.Loaded += (s, e) => { if (_cts.IsCancellationRequested) { _cts = new CancellationTokenSource(); RefreshSysStatus(); } };
             RefreshSysStatus();
         }
 
         private void RefreshSysStatus()
         {
+            CancellationToken token = _cts.Token;
             Task task = new Task(new Action(() =>
             {
                 SystemInfo systeminfo = new SystemInfo();
@@ -30,7 +37,7 @@ namespace FPet.Controls.Widget
                 double avaMemory = 0;
                 double perMemory = 0;
 
-                while (true)
+                while (!token.IsCancellationRequested)
                 {
                     this.Dispatcher.Invoke(new Action(() =>
                     {
