@@ -1,12 +1,9 @@
 using FPet.WinSys;
 using System;
-using System.CodeDom.Compiler;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
-using System.Windows.Markup;
 
 namespace FPet.Controls.Widget
 {
@@ -30,7 +27,7 @@ namespace FPet.Controls.Widget
         private void RefreshSysStatus()
         {
             CancellationToken token = _cts.Token;
-            Task task = new Task(new Action(() =>
+            Task task = new Task(() =>
             {
                 SystemInfo systeminfo = new SystemInfo();
                 double totalMemory = 0;
@@ -39,9 +36,9 @@ namespace FPet.Controls.Widget
 
                 while (!token.IsCancellationRequested)
                 {
-                    this.Dispatcher.Invoke(new Action(() =>
+                    this.Dispatcher.Invoke(() =>
                     {
-                        this.lblCPU.Text = Math.Round((double)systeminfo.CpuLoad, 1, MidpointRounding.AwayFromZero).ToString() + "%";
+                        this.lblCPU.Text = Math.Round(systeminfo.CpuLoad, 1, MidpointRounding.AwayFromZero).ToString() + "%";
 
                         //无论是物理、虚拟、总内存总根据 “1024” 进行换算  第一步：算总量
                         totalMemory = systeminfo.PhysicalMemory / 1024d / 1024d / 1024d;
@@ -51,11 +48,11 @@ namespace FPet.Controls.Widget
                         perMemory = Math.Round((totalMemory - avaMemory) / totalMemory * 100, 0, MidpointRounding.AwayFromZero);
 
                         this.lblMemory.Text = $"{Math.Round(totalMemory - avaMemory, 1, MidpointRounding.AwayFromZero)}/{Math.Round(totalMemory, 1, MidpointRounding.AwayFromZero)} GB {perMemory}%";
-                    }));
+                    });
 
-                    System.Threading.Thread.Sleep(1000);
+                    Thread.Sleep(1000);
                 }
-            }));
+            });
             task.Start();
         }
     }
