@@ -282,7 +282,7 @@ namespace FPet.Controls.Login
             }
             catch (Exception ex)
             {
-                base.Dispatcher.Invoke(() =>
+                this.Dispatcher.Invoke(() =>
                 {
                     MessageBox.Show(ex.Message);
                 });

@@ -11,7 +11,7 @@ namespace FPet.Controls.Login
     /// <summary>
     /// RegisterControl.xaml 的交互逻辑
     /// </summary>
-    public partial class RegisterControl : System.Windows.Controls.UserControl
+    public partial class RegisterControl : UserControl
     {
         public Action OnCancel { get; set; }
         public Action<RegisterControl> OnRegisterSuccess { get; set; }

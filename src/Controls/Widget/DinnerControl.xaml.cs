@@ -185,7 +185,7 @@ namespace FPet.Controls.Widget
                     if (response.Status != 0)
                     {
                         Dispatcher.Invoke(() => {
-                            return MessageBox.Show(response.Error);
+                            MessageBox.Show(response.Error);
                         });
                         return;
                     }
