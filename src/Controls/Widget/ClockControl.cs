@@ -236,11 +236,11 @@ namespace FPet.Controls.Widget
             return 0- diff * deltaAngle;
         }
 
-        private void DrawText(DrawingContext dc, int index1, int index2, string text)
+        private void DrawText(DrawingContext dc, int index, int currentIndex, string text)
         {
             try
             {
-                angle = CalAngle(deltaAngle, index1, index2);
+                angle = CalAngle(deltaAngle, index, currentIndex);
                 if (transforms.ContainsKey(angle))
                 {
                     rotateTransform = transforms[angle];
@@ -254,7 +254,7 @@ namespace FPet.Controls.Widget
                 rotateTransform.CenterY = centerY;
                 if (formattedText.ContainsKey(text))
                 {
-                    if (index1 == index2)
+                    if (index == currentIndex)
                     {
                         fmt = formattedText[text][0];
                     }
@@ -269,7 +269,7 @@ namespace FPet.Controls.Widget
                     fmts[0] = new FormattedText(text, culture, FlowDirection.LeftToRight, typefaceActive, fontSize + 1, brushActive, 96);
                     fmts[1] = new FormattedText(text, culture, FlowDirection.LeftToRight, typefaceNormal, fontSize, brushText, 96);
                     formattedText.Add(text, fmts);
-                    if (index1 == index2)
+                    if (index == currentIndex)
                     {
                         fmt = fmts[0];
                     }
